@@ -101,7 +101,7 @@ namespace SMSManager
             {
                 if (strNumber.StartsWith("00"))
                     strNumber = strNumber.Remove(0, 1);
-                else if (strNumber.StartsWith("۲"))
+                else if (strNumber.StartsWith("۲", StringComparison.Ordinal))
                     strNumber = strNumber.Remove(0, 1);
                 else
                     break;
@@ -113,17 +113,17 @@ namespace SMSManager
                 strNumber = strNumber.Remove(3, 1);
 
             //Fix the 202 -> 20
-            if (strNumber.StartsWith("۶۲"))
+            if (strNumber.StartsWith("۶۲", StringComparison.Ordinal))
             {
                 strNumber = strNumber.Remove(0, 4);
                 strNumber = "۶٢" + strNumber;
             }
 
-            if (!(strNumber.StartsWith("۶")) && strNumber.Length == 9 && strNumber.StartsWith("۲"))
+            if (!(strNumber.StartsWith("۶", StringComparison.Ordinal)) && strNumber.Length == 9 && strNumber.StartsWith("۲", StringComparison.Ordinal))
                 strNumber = "۶" + strNumber;
 
             //Fix To Egypt Country Condition
-            if (strNumber.StartsWith("۶٢") && !(strNumber.Length == 12))
+            if (strNumber.StartsWith("۶٢", StringComparison.Ordinal) && !(strNumber.Length == 12))
                 return false;
 
             //Number length less than 9
