@@ -67,7 +67,7 @@ namespace SMSManager
 
             try
             {
-                string requestCode = "SECCODE_PLACEHOLDER";
+                string requestCode = Seccode;
                 string response = string.Empty;
                 string data = string.Empty;
                 StringBuilder sb = new StringBuilder();
