@@ -12,6 +12,8 @@ namespace SMSManager
         private string password;
         private string subject;
         private string body;
+        private string host = "smtp.gmail.com";
+        private int port = 587;
 
         public string From
         {
@@ -38,6 +40,16 @@ namespace SMSManager
             get { return body; }
             set { body = value; }
         }
+        public string Host
+        {
+            get { return host; }
+            set { host = value; }
+        }
+        public int Port
+        {
+            get { return port; }
+            set { port = value; }
+        }
 
         public bool SendGMail()
         {
@@ -45,12 +57,12 @@ namespace SMSManager
             {
 
                 MailMessage msg = new MailMessage();
-                SmtpClient c = new SmtpClient("smtp.gmail.com");
+                SmtpClient c = new SmtpClient(this.Host);
                 msg.From = new MailAddress(this.From);
                 msg.To.Add(this.To);
                 msg.Subject = this.Subject;
                 msg.Body = this.Body;
-                c.Port = 587;
+                c.Port = this.Port;
                 c.Credentials = new NetworkCredential(this.From, this.Password);
                 c.EnableSsl = true;
                 msg.IsBodyHtml = true;
