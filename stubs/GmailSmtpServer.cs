@@ -23,6 +23,7 @@ namespace SMSManager.Stubs
     {
         private readonly Dictionary<string, string> accounts;
         private readonly CancellationTokenSource stopping = new CancellationTokenSource();
+        private Task running;
 
         public record Mail(string From, string To, string Text);
 
@@ -38,7 +39,6 @@ namespace SMSManager.Stubs
         /// <summary>Called with each message as it is kept.</summary>
         public Action<Mail> Received { get; set; }
         public int Port { get; private set; }
-        public Task Running { get; private set; }
 
         /// <summary>Listens on 127.0.0.1 at the port (0 takes a free one) and returns once it listens.</summary>
         public async Task StartAsync(int port)
@@ -60,10 +60,10 @@ namespace SMSManager.Stubs
             services.Add(new DelegatingUserAuthenticator((user, password) =>
                 accounts.TryGetValue(user, out string known) && known == password));
             services.Add(new Store(this));
-            Running = new SmtpServer.SmtpServer(options, services).StartAsync(stopping.Token);
-            await Task.WhenAny(started.Task, Running);
-            if (Running.IsFaulted)
-                await Running;
+            running = new SmtpServer.SmtpServer(options, services).StartAsync(stopping.Token);
+            await Task.WhenAny(started.Task, running);
+            if (running.IsFaulted)
+                await running;
             Port = ((IPEndPoint)await started.Task).Port;
         }
 
