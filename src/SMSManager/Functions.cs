@@ -210,7 +210,7 @@ namespace SMSManager
                                                         EscapeQueryValue(User.Password);
             url = url.Substring(0, 0) + Provider.GetSendBaseUrl() +
                                      ResourceStrings.GetString(1394798898) +
-                                           User.UserName + 
+                                           EscapeQueryValue(User.UserName) +
                                                  ResourceStrings.GetString(1394800225) +
                                                         EscapeQueryValue(User.Password);
             WebRequest requestb = WebRequest.Create(url);

@@ -56,18 +56,20 @@ namespace SMSManager
             try
             {
 
-                MailMessage msg = new MailMessage();
-                SmtpClient c = new SmtpClient(this.Host);
-                msg.From = new MailAddress(this.From);
-                msg.To.Add(this.To);
-                msg.Subject = this.Subject;
-                msg.Body = this.Body;
-                c.Port = this.Port;
-                c.Credentials = new NetworkCredential(this.From, this.Password);
-                c.EnableSsl = true;
-                msg.IsBodyHtml = true;
-                c.Send(msg);
-                return true;
+                using (MailMessage msg = new MailMessage())
+                using (SmtpClient c = new SmtpClient(this.Host))
+                {
+                    msg.From = new MailAddress(this.From);
+                    msg.To.Add(this.To);
+                    msg.Subject = this.Subject;
+                    msg.Body = this.Body;
+                    c.Port = this.Port;
+                    c.Credentials = new NetworkCredential(this.From, this.Password);
+                    c.EnableSsl = true;
+                    msg.IsBodyHtml = true;
+                    c.Send(msg);
+                    return true;
+                }
             }
             catch (Exception ex)
             {

@@ -56,7 +56,7 @@ namespace SMSManager
             foreach (var n in NonDublicatedSet)
             {
                 string Ns = n;
-                if (IsTrueNumber(ref Ns))
+                if (IsTrueNumber(ref Ns) && !(RemoveReapeatedNumbers && ResturnNUmbers.Split(',').Contains(Ns)))
                 {
                     if (ResturnNUmbers == string.Empty)
                         ResturnNUmbers = Ns;

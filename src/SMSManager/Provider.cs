@@ -50,7 +50,7 @@ namespace SMSManager
         public static void GetAPI(string Seccode)
         {
 
-            if (!Domain.ToLower().StartsWith("http://"))
+            if (!Domain.ToLower().StartsWith("http://") && !Domain.ToLower().StartsWith("https://"))
                 Domain = "http://" + Domain;
 
             if (Seccode == "0102909050")

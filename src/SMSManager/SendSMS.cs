@@ -23,7 +23,7 @@ namespace SMSManager
                 sb.Append(WebUtility.UrlEncode(Numders));
                 sb.Append(String.Format("&Message={0}", WebUtility.UrlEncode(messageText)));
                 sb.Append(String.Format("&Sender={0}", WebUtility.UrlEncode(sender)));
-                sb.Append("&send_date=isNow");
+                sb.Append("&send_date=" + (string.IsNullOrEmpty(msgDate) ? "isNow" : WebUtility.UrlEncode((msgDate + " " + msgTime).Trim())));
 
                 string browser = sb.ToString();
                 StreamWriter reqStream = null;

@@ -15,6 +15,10 @@ namespace SMSManager.Tests
             numbers = "201001234567/12345,201112345678,201001234567";
             Mobile.FilterNumbers(ref numbers, true);
             Assert.Equal("201001234567,201112345678", numbers);
+
+            numbers = "201001234567,20100 123-4567";
+            Mobile.FilterNumbers(ref numbers, true);
+            Assert.Equal("201001234567", numbers);
         }
 
         [Fact]

@@ -46,6 +46,10 @@ namespace SMSManager.Tests
             Assert.Equal("400", Senders.AddSender("Refused", "xml"));
             Assert.Equal("400", MyGroupsSystem.Register("1", "201001234568"));
             Assert.Equal(requests, standIn.Server.Requests.Count);
+
+            Provider.Domain = standIn.Server.Url.Replace("http://", "https://");
+            Provider.GetAPI(IssuedCode);
+            Assert.StartsWith("https://127.0.0.1:", Provider.Domain);
         }
 
         [Fact]
@@ -56,6 +60,9 @@ namespace SMSManager.Tests
             Assert.Equal("2", XElement.Parse(reply).Element("Result").Element("Sent").Value);
             Assert.Equal(new[] { "201001234567", "201112345678" },
                 standIn.Server.Messages.Where(m => m.Text == "Sale & more" && m.SenderName == "Shop").Select(m => m.Number));
+
+            Assert.Equal("1", Status(SendSMS.Send("201001234567", "Shop", "Later", false, "2027-01-01", "10:30")));
+            Assert.EndsWith("send_date=2027-01-01 10:30", standIn.Server.Requests.Last());
 
             User.Password = "wrong";
             Assert.Equal("2", Status(SendSMS.Send("201001234567", "Shop", "Refused", false)));
