@@ -13,8 +13,8 @@ namespace SMSManager
     {
         private static string Domain_;
         #region Rest API End Points
-        private static string sms_;
-        private static string sender_;
+        private static string sendBaseUrl_;
+        private static string requestPrefix_;
         #endregion
 
         internal static bool IsActivated = false;
@@ -26,20 +26,20 @@ namespace SMSManager
         #region Utility Functions
         internal static string GetSendBaseUrl()
         {
-            return sms_;
+            return sendBaseUrl_;
         }
         internal static void SetSendBaseUrl(string URL)
         {
-            sms_ = URL;
+            sendBaseUrl_ = URL;
         }
         internal static string GetRequestPrefix()
         {
-            return sender_;
+            return requestPrefix_;
         }
 
         internal static void SetRequestPrefix(string URL)
         {
-            sender_ = URL;
+            requestPrefix_ = URL;
         }
         #endregion
 
@@ -67,11 +67,10 @@ namespace SMSManager
 
             try
             {
-                string requestCode = Seccode;
                 string response = string.Empty;
                 string data = string.Empty;
                 StringBuilder sb = new StringBuilder();
-                sb.Append("Seccode=" + requestCode);
+                sb.Append("Seccode=" + Seccode);
                 data = sb.ToString();
                 StreamWriter reqStream = null;
 
@@ -103,7 +102,7 @@ namespace SMSManager
                     reqStream = new StreamWriter(req.GetRequestStream());
                     reqStream.Write(data);
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
                 finally
                 {
                     if (reqStream != null)
@@ -111,14 +110,11 @@ namespace SMSManager
                 }
 
                 HttpWebResponse res = (HttpWebResponse)req.GetResponse();
-                StreamReader Result = null;
-                Result = new StreamReader(res.GetResponseStream());
+                StreamReader Result = new StreamReader(res.GetResponseStream());
                 response = Result.ReadToEnd();
                 Result.Close();
 
-                string XMLResult = response;
-
-                StringReader r = new StringReader(XMLResult);
+                StringReader r = new StringReader(response);
                 DataSet ds = new DataSet();
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.DtdProcessing = DtdProcessing.Ignore;
