@@ -12,25 +12,20 @@ namespace SMSManager
         {
             try
             {
-                string userName = User.UserName;
-                string password = User.Password;
-                string sender = SenderName;
-                string messageText = MsgText;
-
                 //Append all sms parametrs 
-                System.Text.StringBuilder sb = new StringBuilder();
-                sb.Append(String.Format("{0}Username={1}&Password={2}&Numders=", string.Empty, WebUtility.UrlEncode(userName), WebUtility.UrlEncode(password)));
+                StringBuilder sb = new StringBuilder();
+                sb.Append(String.Format("Username={0}&Password={1}&Numders=", WebUtility.UrlEncode(User.UserName), WebUtility.UrlEncode(User.Password)));
                 sb.Append(WebUtility.UrlEncode(Numders));
-                sb.Append(String.Format("&Message={0}", WebUtility.UrlEncode(messageText)));
-                sb.Append(String.Format("&Sender={0}", WebUtility.UrlEncode(sender)));
+                sb.Append(String.Format("&Message={0}", WebUtility.UrlEncode(MsgText)));
+                sb.Append(String.Format("&Sender={0}", WebUtility.UrlEncode(SenderName)));
                 sb.Append("&send_date=" + (string.IsNullOrEmpty(msgDate) ? "isNow" : WebUtility.UrlEncode((msgDate + " " + msgTime).Trim())));
 
-                string browser = sb.ToString();
+                string data = sb.ToString();
                 StreamWriter reqStream = null;
 
-                string xxx = Provider.GetSendBaseUrl() + "api/SendMessage";
+                string API = Provider.GetSendBaseUrl() + "api/SendMessage";
                 //create http request
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(xxx);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(API);
                 //Setup proxy configration
                 if (proxy.UseProxy)
                 {
@@ -44,7 +39,7 @@ namespace SMSManager
                 }
 
                 req.Method = "POST";
-                req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(browser);
+                req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(data);
                 req.ContentType = "application/x-www-form-urlencoded";
 
                 using (reqStream)
@@ -53,10 +48,10 @@ namespace SMSManager
                     {
                         //Write smsdata to httpRequest
                         reqStream = new StreamWriter(req.GetRequestStream());
-                        reqStream.Write(browser);
+                        reqStream.Write(data);
 
                     }
-                    catch (Exception ex) { }
+                    catch (Exception) { }
                     finally
                     {
                         if (reqStream != null)
