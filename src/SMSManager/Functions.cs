@@ -208,12 +208,7 @@ namespace SMSManager
                                            EscapeQueryValue(User.UserName) +
                                                  ResourceStrings.GetString(1394800225) +
                                                         EscapeQueryValue(User.Password);
-            url = url.Substring(0, 0) + Provider.GetSendBaseUrl() +
-                                     ResourceStrings.GetString(1394798898) +
-                                           EscapeQueryValue(User.UserName) +
-                                                 ResourceStrings.GetString(1394800225) +
-                                                        EscapeQueryValue(User.Password);
-            WebRequest requestb = WebRequest.Create(url);
+            WebRequest request = WebRequest.Create(url);
             // start proxy
             WebProxy myProxy = new WebProxy();
             if (proxy.UseProxy == true)
@@ -225,11 +220,11 @@ namespace SMSManager
                 NetworkCredential myNetworkCredential = new NetworkCredential(proxy.ProxyUser, proxy.ProxyPassword);
                 myProxy.Credentials = myNetworkCredential;
                 myProxy.BypassProxyOnLocal = true;
-                requestb.Proxy = myProxy;
+                request.Proxy = myProxy;
             }
             // end proxy
             decimal Result;
-            using (StreamReader strResult = new StreamReader(requestb.GetResponse().GetResponseStream()))
+            using (StreamReader strResult = new StreamReader(request.GetResponse().GetResponseStream()))
             {
                 string str = strResult.ReadToEnd().Trim();
                 // Convert.ToDecimal parses with the current culture, so the trimmed body must be a
@@ -270,8 +265,7 @@ namespace SMSManager
                 // Get Result
                 using (StreamReader r = new StreamReader(request.GetResponse().GetResponseStream()))
                 {
-                    var k = r.ReadToEnd().Trim();
-                    return k;
+                    return r.ReadToEnd().Trim();
                 }
             }
             catch (Exception)
