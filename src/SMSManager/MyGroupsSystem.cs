@@ -21,7 +21,7 @@ namespace SMSManager
                 WebProxy p = new WebProxy();
                 NetworkCredential N;
                 //Set Proxy Configration
-                if (proxy.UseProxy && proxy.UseProxy)
+                if (proxy.UseProxy)
                 {
 
                     if (proxy.ProxyServer != string.Empty && proxy.ProxyPort != string.Empty)
@@ -33,17 +33,16 @@ namespace SMSManager
                 }
 
                 //Get response from API
-                StreamReader myRequest = new StreamReader(request.GetResponse().GetResponseStream());
-                msg = string.Empty;
+                StreamReader myResponse = new StreamReader(request.GetResponse().GetResponseStream());
 
-                using (myRequest)
+                using (myResponse)
                 {
-                    msg = myRequest.ReadToEnd().Trim();
+                    msg = myResponse.ReadToEnd().Trim();
                 }
 
                 return msg;
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
 
             return msg;
 

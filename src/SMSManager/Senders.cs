@@ -24,7 +24,7 @@ namespace SMSManager
                
                 WebProxy p = new WebProxy();
                     //Set Proxy Config
-                    if (proxy.UseProxy && proxy.UseProxy)
+                    if (proxy.UseProxy)
                     {
                         
                         if (proxy.ProxyServer != string.Empty && proxy.ProxyPort != string.Empty)
@@ -35,13 +35,13 @@ namespace SMSManager
                         request.Proxy = p;
                     }
                     //Get Response
-                    StreamReader myRequest = new StreamReader(request.GetResponse().GetResponseStream());
+                    StreamReader myResponse = new StreamReader(request.GetResponse().GetResponseStream());
 
-                    using (myRequest)
+                    using (myResponse)
                     {
 
 
-                        string XMLResult = myRequest.ReadToEnd().Trim();
+                        string XMLResult = myResponse.ReadToEnd().Trim();
                         StringReader r = new StringReader(XMLResult);
                         DataSet ds = new DataSet();
                         XmlReaderSettings settings = new XmlReaderSettings();
@@ -70,13 +70,13 @@ namespace SMSManager
                                         
                                     }
                                 }
-                                catch (Exception ex) { }
+                                catch (Exception) { }
                             }
                         }
                     }
                 return Senders;
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
             return Senders;
         }
         public static string AddSender(string SenderName, string returnType)
@@ -102,7 +102,7 @@ namespace SMSManager
                 WebProxy p = new WebProxy();
                 NetworkCredential N;
                 //Set Proxy Configration
-                if (proxy.UseProxy && proxy.UseProxy)
+                if (proxy.UseProxy)
                 {
 
                     if (proxy.ProxyServer != string.Empty && proxy.ProxyPort != string.Empty)
@@ -114,17 +114,17 @@ namespace SMSManager
                 }
 
                 //Get response from API
-                StreamReader myRequest = new StreamReader(request.GetResponse().GetResponseStream());
+                StreamReader myResponse = new StreamReader(request.GetResponse().GetResponseStream());
                
 
-                using (myRequest)
+                using (myResponse)
                 {
-                    msg = myRequest.ReadToEnd().Trim();
+                    msg = myResponse.ReadToEnd().Trim();
                 }
 
                 return msg;
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
 
             return msg;
         }
