@@ -46,26 +46,26 @@ namespace SMSManager
                 _Numbers = _Numbers.Replace("۵", ",");
 
             string[] numbers = _Numbers.Split(new char[] { ',' });
-            string[] NonDublicatedSet = null;
-            string ResturnNUmbers = string.Empty;
+            string[] NonDuplicatedSet = null;
+            string ReturnNumbers = string.Empty;
             if (RemoveReapeatedNumbers)
-                NonDublicatedSet = (from a in numbers select a).Distinct().ToArray();
+                NonDuplicatedSet = numbers.Distinct().ToArray();
             else
-                NonDublicatedSet = numbers;
+                NonDuplicatedSet = numbers;
 
-            foreach (var n in NonDublicatedSet)
+            foreach (var n in NonDuplicatedSet)
             {
                 string Ns = n;
-                if (IsTrueNumber(ref Ns) && !(RemoveReapeatedNumbers && ResturnNUmbers.Split(',').Contains(Ns)))
+                if (IsTrueNumber(ref Ns) && !(RemoveReapeatedNumbers && ReturnNumbers.Split(',').Contains(Ns)))
                 {
-                    if (ResturnNUmbers == string.Empty)
-                        ResturnNUmbers = Ns;
+                    if (ReturnNumbers == string.Empty)
+                        ReturnNumbers = Ns;
                     else
-                        ResturnNUmbers += "," + Ns;
+                        ReturnNumbers += "," + Ns;
                 }
 
             }
-            _Numbers = ResturnNUmbers;
+            _Numbers = ReturnNumbers;
         }
 
 
@@ -77,10 +77,7 @@ namespace SMSManager
             strNumber = strNumber.Replace("٤", string.Empty);
             strNumber = strNumber.Replace("٦", string.Empty);
             strNumber = strNumber.Replace("۳", string.Empty);
-            strNumber = strNumber.Replace("۳", string.Empty);
             strNumber = strNumber.Replace("۶", string.Empty);
-            strNumber = strNumber.Replace("۶", string.Empty);
-            strNumber = strNumber.Replace("۸", string.Empty);
             strNumber = strNumber.Replace("۸", string.Empty);
             strNumber = strNumber.Replace("۹", string.Empty);
             strNumber = strNumber.Replace("٢", string.Empty);
