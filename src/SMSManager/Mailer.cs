@@ -71,7 +71,7 @@ namespace SMSManager
                     return true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
